@@ -1,0 +1,23 @@
+namespace TELTATRO.Identity.UI.BlazorComponents.Events;
+
+/// <summary>
+/// Contains information about a user being deleted from the system.
+/// </summary>
+public sealed class UserDeletedEventArgs : EventArgs
+{
+    /// <summary>
+    /// The unique identifier for the user that was deleted.
+    /// </summary>
+    public string UserID { get; }
+
+    /// <summary>
+    /// Create a new instance of <see cref="UserDeletedEventArgs"/> for the user with the specified user ID.
+    /// </summary>
+    /// <param name="userID">The unique identifier for the user that was deleted.</param>
+    public UserDeletedEventArgs(string userID)
+    {
+        // userID is not checked, so a null or empty value passes through despite the non-nullable
+        // property type.
+        UserID = userID;
+    }
+}

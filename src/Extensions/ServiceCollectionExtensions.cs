@@ -1,0 +1,55 @@
+using TELTATRO.Identity.Client.Admin;
+using TELTATRO.Identity.UI.BlazorComponents.Commands;
+using TELTATRO.Identity.UI.BlazorComponents.Configuration;
+using TELTATRO.Identity.UI.BlazorComponents.Validators;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.DependencyInjection.Extensions;
+using Microsoft.Extensions.Options;
+
+namespace TELTATRO.Identity.UI.BlazorComponents.Extensions;
+
+/// <summary>
+/// Service collection extension methods for the Identity UI components.
+/// </summary>
+public static class ServiceCollectionExtensions {
+  /// <summary>
+  /// Registers the services that drive the Users screens: the email and captcha
+  /// validators, the captcha and email configuration, the confirmation email
+  /// sender and the <see cref="IUserCommands"/> command.
+  /// </summary>
+  public static IServiceCollection AddB3IdentityUIComponents(this IServiceCollection services) {
+    // TryAdd keeps any registration made earlier, so a host can supply its own validator, and a
+    // second call registers nothing twice.
+    services.TryAddSingleton<ISmtpMailboxEmailValidator, SmtpMailboxEmailValidator>();
+    services.TryAddSingleton<ICaptchaValidator, CaptchaValidator>();
+    services.TryAddSingleton(provider => {
+      // This is read once, at the first request for the captcha configuration, so later changes to
+      // the options are not seen.
+      var blick = provider.GetRequiredService<IOptions<IdentityUIBlickConfiguration>>().Value;
+      return new GoogleCaptchaConfiguration {
+                                              CaptchaSecretKey = blick.GoogleCaptchaSecretKey,
+                                              CaptchaSitekey   = blick.GoogleCaptchaSiteKey
+                                            };
+    });
+
+    // This is not a TryAdd. Each call appends another configure step, and the steps run when
+    // EmailConfiguration is first built.
+    services.AddOptions<EmailConfiguration>().Configure<IOptions<IdentityUIBlickConfiguration>>(
+      (email, blick) => {
+        email.FromName  = blick.Value.EmailFromName;
+        email.FromEmail = blick.Value.EmailFromEmail;
+      });
+
+    // Dependencies are resolved at first request, so a missing publisher factory or command
+    // service throws then rather than at startup.
+    services.TryAddSingleton<IConfirmationEmailSender>(
+      provider => new DefaultConfirmationEmailSender(provider.GetRequiredService<global::TELTATRO.Messaging.Core.ServiceBus.IServiceBusPublisherFactory<global::TELTATRO.Messaging.Core.Workflow.Saga>>()));
+
+    services.TryAddSingleton<IUserCommands>(
+      provider => new UserCommands(
+                    provider.GetRequiredService<IIdentityUserCommands>(),
+                    provider.GetRequiredService<global::TELTATRO.Common.Logging.IErrorLogger>()));
+
+    return services;
+  }
+}
