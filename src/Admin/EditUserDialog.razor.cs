@@ -12,6 +12,8 @@ namespace TELTATRO.Identity.UI.BlazorComponents.Admin;
 /// </summary>
 public partial class EditUserDialog
 {
+    // Visibility is never bound; the dialog opens and closes only through ShowAsync and
+    // HideAsync on the captured reference.
     private SfDialog _editUserDialog;
     private UserRecord _originalUser = new();
     private UserRecord _editedUser = new();
@@ -26,6 +28,10 @@ public partial class EditUserDialog
     [Parameter] public EventCallback<(DialogResult Result, UserRecord User)> Closed { get; set; }
 
     /// <summary>Opens the dialog for one user. The edit happens on a copy, which is saved only on confirm.</summary>
+    /// <remarks>
+    /// Must be called after the first render, because _editUserDialog is only assigned by the
+    /// reference capture. The saving flag is cleared in case an earlier save did not finish.
+    /// </remarks>
     public async Task ShowDialog(UserRecord user)
     {
         // Clears state left over from an earlier opening, such as the error from a failed save.
@@ -78,7 +84,10 @@ public partial class EditUserDialog
         _editedUser.FirstName = _editedUser.FirstName.Trim();
         _editedUser.LastName = _editedUser.LastName.Trim();
 
+        // Both buttons are disabled while a save runs, which stops a second submit or
+        // a cancel during UpdateUser.
         _saveInProgress = true;
+        // Re-renders at once so the disabled buttons and wait text show before the awaited update.
         // Renders now so both buttons are disabled before the save is awaited, which blocks a
         // second submit.
         StateHasChanged();

@@ -4,28 +4,44 @@ using TELTATRO.Identity.UI.BlazorComponents.Models;
 using TELTATRO.Data.Core;
 using TELTATRO.UI.Components;
 using TELTATRO.UI.Core;
-using Syncfusion.Blazor.Grids;
 using Microsoft.AspNetCore.Components;
-using TELTATRO.UI.Components.Models;
 using Newtonsoft.Json;
 using System.Linq.Expressions;
 using TELTATRO.Tenancy.UI.Components;
-using Syncfusion.Blazor.Data;
 using Syncfusion.Blazor.DropDowns;
 namespace TELTATRO.Identity.UI.BlazorComponents.Commands;
 
+/// <summary>
+/// Default implementation of <see cref="IUserCommands"/>.
+/// Provides the concrete user-sign-up behaviour for the UI layer by coordinating
+/// user creation with the underlying identity administration APIs.
+/// </summary>
+/// <remarks>
+/// All dependencies are guard-checked for null at construction time.
+/// </remarks>
 public class UserCommands : IUserCommands
 {
     private readonly IIdentityUserCommands _identityUserCommands;
     private readonly Common.Logging.IErrorLogger _errorLogger;
+
+    /// <summary>
+    /// Initializes the concrete user commands used to support the Admin API.
+    /// </summary>
+    /// <param name="identityUserCommands">Identity user command provider.</param>
+    /// <param name="errorLogger">Error logger.</param>
+    /// <exception cref="ArgumentNullException">
+    /// Thrown when <paramref name="identityUserCommands"/> or <paramref name="errorLogger"/> is <c>null</c>.
+    /// </exception>
     public UserCommands(IIdentityUserCommands identityUserCommands, Common.Logging.IErrorLogger errorLogger)
     {
         _identityUserCommands = identityUserCommands ?? throw new ArgumentNullException(nameof(identityUserCommands));
         _errorLogger = errorLogger ?? throw new ArgumentNullException(nameof(errorLogger));
     }
 
-
-    public async Task<(bool Success, string ErrorMessage)> SignUpAsync(SignUpCommand command)
+    /// <summary>
+    /// Creates a new user, sets the password, assigns the requested roles and attaches the user to the tenant.
+    /// </summary>
+    public async Task<(bool success, string feedback)> SignUpAsync(SignUpCommand command)
     {
         if (command == null)
         {

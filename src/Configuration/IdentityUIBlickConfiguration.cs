@@ -1,5 +1,3 @@
-using TELTATRO.Messaging.Core.Blicks;
-
 namespace TELTATRO.Identity.UI.BlazorComponents.Configuration
 {
     /// <summary>
@@ -31,5 +29,10 @@ namespace TELTATRO.Identity.UI.BlazorComponents.Configuration
         public string SyncfusionLicenseKey { get; set; } = string.Empty;
 
         public bool DebugMode { get; set; }
+
+        /// <summary>
+        /// Turns on the read-only role rights page; while false the page answers not found.
+        /// </summary>
+        public bool ShowRoleRightsPage { get; set; }
     }
 }

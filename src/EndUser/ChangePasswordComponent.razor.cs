@@ -1,6 +1,6 @@
 using TELTATRO.Common.OtherExtensions;
 using TELTATRO.Identity.Client.Admin;
-using TELTATRO.Identity.Client.Extensions;
+using TELTATRO.Identity.UI.BlazorComponents.Extensions;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.Components.Forms;
@@ -12,6 +12,9 @@ using SpinPosition = Syncfusion.Blazor.SplitButtons.SpinPosition;
 
 namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
 {
+    /// <summary>
+    ///     Represents the base component for rendering change password   
+    /// </summary>
     public partial class ChangePasswordComponent
     {
         [Inject] public NavigationManager NavigationManager { get; set; } = null!;
@@ -48,6 +51,10 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
             IsSubmitInProgress = false;
         }
 
+        /// <summary>
+        /// Handles associated with password input
+        /// </summary>
+        /// <param name="focusEventArgs"></param>
         private void OnBlurPasswordInput(FocusEventArgs focusEventArgs)
         {
             BoxBorderCssPassword = string.IsNullOrEmpty(PasswordModel.NewPassword)
@@ -59,10 +66,15 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
                 );
         }
 
+        /// <summary>
+        /// Being async void, callers cannot await this; the catch turns any failure into a warning
+        /// toast and the finally always ends the button progress and rerenders.
+        /// </summary>
         private async void OnSubmitClick()
         {
             try
             {
+                // Returning here still runs the finally block.
                 if (!editContextForChangePassword.Validate()) return;
                 // A second click while a submission is still awaiting returns here. The flag is
                 // checked only after validation, so every click still validates the form.
@@ -75,6 +87,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
 
                 // This rebuilds the list from the current model, so server errors from an earlier
                 // attempt are dropped.
+                // Recomputed from the current model so that messages from earlier typing are replaced.
                 PasswordValidationErrors = PasswordModel.GetPasswordValidationErrors();
 
                 if (IsFormValid())
@@ -83,14 +96,19 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
                     var userID = authState.User.GetUserID();
                     var failures = await UserCommands.ChangePassword(userID, PasswordModel.NewPassword);
                     
+                    // A null or empty list means the change succeeded; server errors are shown after
+                    // the local ones.
                     if (failures is not null && failures.Any())
                     {
+                        // Append the errors from the change-password call to the password validation errors.
                         PasswordValidationErrors = PasswordValidationErrors.Concat(failures).ToArray();
                         // The form is left filled in so the user can correct the password. The
                         // server's messages are shown after the local rule violations.
+                        // The entered password stays in the form so that it can be corrected.
                         return;
                     }
 
+                    // A new model and EditContext clear both inputs and their validation messages.
                     ResetForm();
                     await ToastObj.ShowAsync(new ToastModel
                     {
@@ -119,6 +137,8 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
                 // The button's Duration is 999999, so the spinner keeps running until it is
                 // stopped here. This finally block also runs after the early return on server
                 // failures.
+                // Duration in the markup is 999999 ms, so the progress normally runs until it is ended
+                // here.
                 await SubmitButton.StopAsync();
                 await SubmitButton.EndProgressAsync();
                 StateHasChanged();
@@ -134,8 +154,13 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
             StateHasChanged();
         }
 
+        /// <summary>
+        /// Returns bg-<something> based on password strength 
+        /// </summary>
+        /// <returns></returns>
         private string GetPasswordMeterBgColor()
         {
+            // Scores run from 0 to 4; anything else falls back to the danger colour.
             return PasswordStrength.Score switch
             {
                 0 => "bg-danger",
@@ -153,8 +178,12 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
             BoxBorderCssPassword = "";
             PasswordModel.NewPassword = changeventArgs.Value?.ToString();
 
+            // Empty input leaves the last score in place; the meter is hidden in the markup then
+            // anyway.
             if(!PasswordModel.NewPassword.IsNullOrEmpty())
             {
+                // An invalid password always shows score 0 with a prompt rather than its evaluated
+                // strength.
                 // A password that breaks the rules always shows score 0 with "Keep going...". When
                 // the field is empty, the old strength is kept, but the markup hides the meter.
                 PasswordStrength = PasswordModel.IsValidPassword()
@@ -166,8 +195,13 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
 
         }
 
+        /// <summary>
+        /// Returns width based on password strength 
+        /// </summary>
+        /// <returns></returns>
         private string GetPasswordMeterWidth()
         {
+            // Example: score 0 gives 20%, 2 gives 60%, 4 gives 100%.
             // The width maps score 0 to 4 onto 20% to 100%, so score 2 gives 60%. Even score 0
             // leaves a visible bar.
             return ((20 + PasswordStrength.Score * 20)).ToString() + "%";

@@ -82,7 +82,7 @@ public partial class SignupComponent : ComponentBase
 
     public bool IsFormValid()
     {
-        return NewUser.IsValidFullName() && NewUser.IsValidEmail() && NewUser.IsValidPhone() &&
+        return (!AskForName || NewUser.IsValidFullName()) && NewUser.IsValidEmail() && NewUser.IsValidPhone() &&
                NewUser.IsValidPassword();
     }
 
@@ -143,8 +143,8 @@ public partial class SignupComponent : ComponentBase
             // not inspected here, and the catch below shows its message.
             await CaptchaValidator.Check(captcha);
 
-            // The form must pass all four checks on the model (full name, email, phone and
-            // password) before the sign-up command is sent.
+            // The form must pass the checks on the model (the full name when it is asked for,
+            // email, phone and password) before the sign-up command is sent.
             if (IsFormValid())
             {
                 // The second tuple element carries two meanings. On success it is the confirmation

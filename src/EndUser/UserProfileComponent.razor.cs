@@ -2,10 +2,11 @@ using TELTATRO.Common.Logging;
 using TELTATRO.Identity.Client.Admin;
 using TELTATRO.Identity.Client.Admin.Model;
 using TELTATRO.Identity.UI.BlazorComponents.Models;
+using TELTATRO.Identity.UI.BlazorComponents.Services;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Newtonsoft.Json;
-using TELTATRO.Identity.Client.Extensions;
+using TELTATRO.Identity.UI.BlazorComponents.Extensions;
 using System.Net;
 
 namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
@@ -28,6 +29,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
         [Inject] NavigationManager NavigationManager { get; set; }
         [Inject] IIdentityUserCommands UserCommands { get; set; }
         [Inject] IErrorLogger ErrorLogger { get; set; }
+        [Inject] IEmailSender EmailSender { get; set; }
 
         [Parameter, EditorRequired] public required string TenantCode { get; set; }
         [Parameter, EditorRequired] public required string EmailAddressEditConfirmationEmailTitle { get; set; }
@@ -73,7 +75,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
             _isVerificationEmailSent = true;
             _isVerificationEmailSendProgress = true;
             StateHasChanged();
-
+            await EmailSender.SendEmailAsync(userProfile.Email, EmailAddressEditConfirmationEmailTitle, EmailAddressEditConfirmationEmailBody);
             _isVerificationEmailSendProgress = false;
             _isVerificationEmailSent = true;
         }

@@ -4,7 +4,16 @@ namespace TELTATRO.Identity.UI.BlazorComponents.Helpers
 {
     public static class RoleFilter
     {
-       
+        /// <summary>
+        /// With compositeOnly and at least one composite role, only the composite roles, in their
+        /// given order, and true; otherwise every role given (none for null) and false.
+        /// </summary>
+        public static (IEnumerable<IdentityRole> Roles, bool IsCompositeOnly) ForPicker(IEnumerable<IdentityRole>? roles, bool compositeOnly)
+        {
+            var all = roles?.ToArray() ?? [];
+            var composite = all.Where(r => r.Composite).ToArray();
+            return compositeOnly && composite.Length > 0 ? (composite, true) : (all, false);
+        }
 
         /// <summary>
         /// Excludes roles whose names appear in the given list, ignoring case.

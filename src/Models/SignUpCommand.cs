@@ -1,4 +1,3 @@
-using TELTATRO.Identity.Client.Admin.Constants;
 using TELTATRO.Identity.UI.BlazorComponents.Validators;
 using NameParser;
 

@@ -1,4 +1,4 @@
-using TELTATRO.Identity.UI.BlazorComponents.Constants;
+using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Configuration;
 using System.Threading.Tasks;
 

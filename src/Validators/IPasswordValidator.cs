@@ -1,4 +1,3 @@
-using TELTATRO.Tenancy.Client;
 using Microsoft.Extensions.Configuration;
 
 
