@@ -61,21 +61,24 @@ app.Run();
 static async Task Seed(IServiceProvider services)
 {
     var identity = services.GetRequiredService<InMemoryIdentityService>();
-    services.GetRequiredService<InMemoryTenantCatalog>().Add("ACME");
+    var catalog = services.GetRequiredService<InMemoryTenantCatalog>();
+    catalog.Add("ACME");
     await identity.RegisterTenant("ACME", null);
+    // A tenant of the catalog that was never registered with identity: a tenant created under it fails.
+    catalog.Add("LEGACY");
     identity.AddRole("app.users.view");
     identity.AddRole("app.users.edit");
     identity.AddRole("app.reports.view");
     identity.AddRole("User admin", "app.users.view", "app.users.edit");
     identity.AddRole("Reporter", "app.users.view", "app.reports.view");
     identity.AddRole("member");
-    foreach (var (email, first, last, password, role) in new[]
+    foreach (var (userName, email, first, last, password, role) in new[]
              {
-                 ("ann@acme.test", "Ann", "Archer", "Secret123", "User admin"),
-                 ("bob@acme.test", "Bob", "Baker", "Secret456", "Reporter")
+                 ("AnnArcher1", "ann@acme.test", "Ann", "Archer", "Secret123", "User admin"),
+                 ("bob@acme.test", "bob@acme.test", "Bob", "Baker", "Secret456", "Reporter")
              })
     {
-        var (_, user) = await identity.AddUser(new() { UserName = email, Email = email, FirstName = first, LastName = last, Enabled = true });
+        var (_, user) = await identity.AddUser(new() { UserName = userName, Email = email, FirstName = first, LastName = last, Enabled = true });
         await identity.ChangePassword(user!.ID, password);
         await identity.AddUserRole(user.ID, role);
         await identity.AddUserToTenant(user.ID, "ACME");

@@ -43,6 +43,7 @@ namespace TELTATRO.Tenancy.UI.Components
     {
         private string _newCode = "";
         private string _parentCode = "";
+        private string? _error;
 
         [Inject] private InMemoryTenantCatalog Catalog { get; set; } = default!;
         [Parameter] public bool TurnOffEventStoresConfiguration { get; set; }
@@ -52,7 +53,17 @@ namespace TELTATRO.Tenancy.UI.Components
 
         private async Task Create()
         {
-            var tenant = Catalog.Add(_newCode.Trim(), string.IsNullOrWhiteSpace(_parentCode) ? null : _parentCode.Trim());
+            Tenant tenant;
+            try
+            {
+                tenant = Catalog.Add(_newCode.Trim(), string.IsNullOrWhiteSpace(_parentCode) ? null : _parentCode.Trim());
+            }
+            catch (InvalidOperationException ex)
+            {
+                _error = ex.Message;
+                return;
+            }
+            _error = null;
             _newCode = "";
             await TenantCreated.InvokeAsync(new TenantCreatedArgs(tenant));
         }
@@ -104,6 +115,10 @@ namespace TELTATRO.Tenancy.UI.Components
             builder.AddAttribute(25, "class", "btn btn-primary");
             builder.AddAttribute(26, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, Create));
             builder.AddContent(27, "Create");
+            builder.CloseElement();
+            builder.OpenElement(28, "span");
+            builder.AddAttribute(29, "class", "tenant-list-error");
+            builder.AddContent(30, _error);
             builder.CloseElement();
         }
     }
