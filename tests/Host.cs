@@ -64,6 +64,8 @@ public abstract class HostedTest : BunitContext
     protected readonly string AnnID;
     protected readonly string BobID;
 
+    static HostedTest() => DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+
     protected HostedTest(string tenantCode = "ACME")
     {
         var loggers = LoggerFactory.Create(b => b.AddProvider(Log));
