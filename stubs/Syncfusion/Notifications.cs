@@ -13,7 +13,7 @@ public class ToastModel
     public string? Icon { get; set; }
 }
 
-/// <summary>Where the toast shows; the stand-in keeps it as a CSS class.</summary>
+/// <summary>Where the toast shows; the stand-in shows it in place.</summary>
 public class ToastPosition : ComponentBase
 {
     [Parameter] public string? X { get; set; }

@@ -26,8 +26,6 @@ public class SfProgressButton : ComponentBase
     [Parameter] public RenderFragment? ChildContent { get; set; }
     [Parameter(CaptureUnmatchedValues = true)] public Dictionary<string, object>? Attributes { get; set; }
 
-    public bool IsBusy => _busy;
-
     public Task StartAsync() => SetBusy(true);
 
     public Task StopAsync() => SetBusy(false);
