@@ -240,14 +240,15 @@ public class JobTests : HostedTest
         given.AddSingleton(Identity).AddSingleton<TELTATRO.Identity.Client.Admin.IIdentityUserCommands>(Identity);
         given.AddB3IdentityUIComponents(Bus, new IdentityUIConfiguration { GoogleCaptchaSiteKey = "site" }, new ErrorLogger(Microsoft.Extensions.Logging.Abstractions.NullLogger<ErrorLogger>.Instance));
 
-        foreach (var provider in new[] { configured.BuildServiceProvider(), given.BuildServiceProvider() })
+        var configuredProvider = configured.BuildServiceProvider();
+        foreach (var provider in new[] { configuredProvider, given.BuildServiceProvider() })
         {
             foreach (var type in new[] { typeof(IUserCommands), typeof(IConfirmationEmailSender), typeof(ICaptchaValidator),
                                          typeof(IEmailValidator), typeof(ISmtpMailboxEmailValidator), typeof(IEmailSender) })
                 Assert.NotNull(provider.GetRequiredService(type));
             Assert.Equal("site", provider.GetRequiredService<GoogleCaptchaConfiguration>().CaptchaSitekey);
         }
-        Assert.Equal("ACME", configured.BuildServiceProvider().GetRequiredService<IOptions<EmailConfiguration>>().Value.FromName);
+        Assert.Equal("ACME", configuredProvider.GetRequiredService<IOptions<EmailConfiguration>>().Value.FromName);
     }
 
     [Fact]
