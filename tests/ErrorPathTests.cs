@@ -151,4 +151,27 @@ public class ErrorPathTests : HostedTest
         Assert.Equal("Secret123", Identity.PasswordOf(AnnID));
         Assert.Empty(cut.FindAll(".e-toast"));
     }
+
+    [Fact]
+    public void ChangePasswordIgnoresClicksWhileTheChangeIsAwaited()
+    {
+        var release = new TaskCompletionSource();
+        var calls = 0;
+        Services.AddSingleton<IIdentityUserCommands>(new HeldIdentity(Identity, name =>
+        {
+            if (name != "ChangePassword") return Task.CompletedTask;
+            calls++;
+            return release.Task;
+        }));
+        var cut = Render<ChangePasswordComponent>();
+        cut.Find("#ChangePasswordComponent-NewPassword").Change("Tr0ub4dour&3xyz");
+        cut.Find("#ChangePasswordComponent-ConfirmPassword").Change("Tr0ub4dour&3xyz");
+
+        for (var i = 0; i < 3; i++) cut.Find("#submit-button").Click();
+        Assert.Equal((1, "true"), (calls, cut.Find("#submit-button").GetAttribute("aria-busy")));
+
+        release.SetResult();
+        cut.WaitForAssertion(() => Assert.Equal("false", cut.Find("#submit-button").GetAttribute("aria-busy")));
+        Assert.Equal("Tr0ub4dour&3xyz", Identity.PasswordOf(AnnID));
+    }
 }

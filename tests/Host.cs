@@ -7,6 +7,7 @@ using RecaptchaStandIn;
 using TELTATRO.Common.Logging;
 using TELTATRO.Common.Tenancy;
 using TELTATRO.Identity.Client.Admin;
+using TELTATRO.Identity.Client.Admin.Model;
 using TELTATRO.Identity.UI.BlazorComponents.Configuration;
 using TELTATRO.Identity.UI.BlazorComponents.Extensions;
 using TELTATRO.Messaging.Core.ServiceBus;
@@ -113,4 +114,17 @@ public abstract class HostedTest : BunitContext
         Identity.AddUserToTenant(id, "ACME").Wait();
         return id;
     }
+}
+
+/// <summary>The identity stand-in's user commands, each call first awaiting <c>before(its name)</c>, so that a test can hold or fail one.</summary>
+public sealed class HeldIdentity(InMemoryIdentityService inner, Func<string, Task> before) : IIdentityUserCommands
+{
+    public async Task<(bool Success, UserRecord? NewUser)> AddUser(UserRecord user) { await before(nameof(AddUser)); return await inner.AddUser(user); }
+    public async Task<IReadOnlyList<string>> ChangePassword(string userID, string? password) { await before(nameof(ChangePassword)); return await inner.ChangePassword(userID, password); }
+    public async Task DeleteUser(string userID) { await before(nameof(DeleteUser)); await inner.DeleteUser(userID); }
+    public async Task<(bool Success, string Error)> AddUserRole(string userID, string roleName) { await before(nameof(AddUserRole)); return await inner.AddUserRole(userID, roleName); }
+    public async Task<(bool Success, string Error)> AddUserToTenant(string userID, string? tenantCode) { await before(nameof(AddUserToTenant)); return await inner.AddUserToTenant(userID, tenantCode); }
+    public async Task UpdateUser(UserRecord user) { await before(nameof(UpdateUser)); await inner.UpdateUser(user); }
+    public async Task SetEmail(string userID, string? email) { await before(nameof(SetEmail)); await inner.SetEmail(userID, email); }
+    public async Task UpdateUserProfile(string userID, UserProfileUpdate update) { await before(nameof(UpdateUserProfile)); await inner.UpdateUserProfile(userID, update); }
 }

@@ -2,6 +2,7 @@ using System.Security.Claims;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.WebUtilities;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 using TELTATRO.Common.Logging;
@@ -83,9 +84,12 @@ public class JobTests : HostedTest
     [Fact]
     public void J3_LoginSendsToTheSignInEndpointWithTheReturnAddress()
     {
+        var navigation = Services.GetRequiredService<NavigationManager>();
         Render<LoginComponent>(p => p.Add(c => c.RedirectURL, "/profile"));
+        Assert.Equal("http://localhost/Login?redirectUri=%2Fprofile", navigation.Uri);
 
-        Assert.Equal("http://localhost/Login?redirectUri=/profile", Services.GetRequiredService<NavigationManager>().Uri);
+        Render<LoginComponent>(p => p.Add(c => c.RedirectURL, "/register?event=1&step=2"));
+        Assert.Equal("/register?event=1&step=2", QueryHelpers.ParseQuery(new Uri(navigation.Uri).Query)["redirectUri"]);
     }
 
     [Fact]

@@ -196,6 +196,7 @@ public class RuleTests
         Assert.Null(identity.FindUserID("dora@acme.test"));
         Assert.Equal((false, "No role admin."), await commands.SignUpAsync(Command("eve@acme.test", roles: "admin")));
         Assert.Equal((false, "The tenant NONE is not registered."), await commands.SignUpAsync(Command("fay@acme.test", tenant: "NONE")));
+        Assert.Equal((null, null), (identity.FindUserID("eve@acme.test"), identity.FindUserID("fay@acme.test")));
         await Assert.ThrowsAsync<ArgumentNullException>(() => commands.SignUpAsync(null!));
     }
 
@@ -209,6 +210,12 @@ public class RuleTests
         Assert.Contains("Could not create the user: Carla.", error.Message);
         Assert.Contains("Error: identity did not answer", error.Message);
         Assert.Contains(log.Lines, l => l.Contains("identity did not answer"));
+
+        var (_, identity) = SignUpCommands();
+        var failingLater = new UserCommands(new HeldIdentity(identity, name => name == "AddUserToTenant" ? throw new HttpRequestException("identity did not answer") : Task.CompletedTask),
+            new ErrorLogger(NullLogger<ErrorLogger>.Instance));
+        await Assert.ThrowsAsync<Exception>(() => failingLater.SignUpAsync(Command("carla@acme.test")));
+        Assert.Null(identity.FindUserID("carla@acme.test"));
     }
 
     [Fact]

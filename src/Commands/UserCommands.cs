@@ -48,6 +48,7 @@ public class UserCommands : IUserCommands
             throw new ArgumentNullException(nameof(command));
         }
 
+        string? createdUserID = null;
         try
         {
             var createUserResult = await _identityUserCommands.AddUser(new UserRecord()
@@ -65,7 +66,7 @@ public class UserCommands : IUserCommands
                 return (false, "Could not create the user account.");
             }
 
-            var createdUserID = createUserResult.NewUser.ID;
+            createdUserID = createUserResult.NewUser.ID;
 
             var passwordErrors = await _identityUserCommands.ChangePassword(createdUserID, command.Password);
             if (passwordErrors.Count > 0)
@@ -81,6 +82,7 @@ public class UserCommands : IUserCommands
                     var addRoleResult = await _identityUserCommands.AddUserRole(createdUserID, role);
                     if (!addRoleResult.Success)
                     {
+                        await _identityUserCommands.DeleteUser(createdUserID);
                         return (false, addRoleResult.Error);
                     }
                 }
@@ -89,6 +91,7 @@ public class UserCommands : IUserCommands
             var addTenantResult = await _identityUserCommands.AddUserToTenant(createdUserID, command.TenantCode);
             if (!addTenantResult.Success)
             {
+                await _identityUserCommands.DeleteUser(createdUserID);
                 return (false, addTenantResult.Error);
             }
 
@@ -97,6 +100,7 @@ public class UserCommands : IUserCommands
         catch (Exception ex)
         {
             _errorLogger.AddToErrorLog(ex);
+            if (createdUserID != null) await _identityUserCommands.DeleteUser(createdUserID);
             throw new Exception($"Could not create the user: {command.FirstName}.  {Environment.NewLine}{Environment.NewLine}Error: {ex.Message}", ex);
         }
     }

@@ -72,13 +72,13 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
         /// </summary>
         private async void OnSubmitClick()
         {
+            // A second click while a submission is still awaiting returns here, before the finally
+            // block, so it neither clears the flag nor ends the first submission's progress.
+            if (IsSubmitInProgress) return;
             try
             {
                 // Returning here still runs the finally block.
                 if (!editContextForChangePassword.Validate()) return;
-                // A second click while a submission is still awaiting returns here. The flag is
-                // checked only after validation, so every click still validates the form.
-                if (IsSubmitInProgress) return;
 
                 IsSubmitInProgress = true;
                 StateHasChanged();
