@@ -203,16 +203,16 @@ public class RuleTests
     [Fact]
     public async Task SignUpWrapsAFailureOfTheIdentityService()
     {
+        var (_, identity) = SignUpCommands();
         var log = new LogRecorder();
-        var commands = new UserCommands(new UnreachableIdentity(), new ErrorLogger(new LoggerFactory([log]).CreateLogger<ErrorLogger>()));
+        var commands = new UserCommands(new HeldIdentity(identity, _ => throw Down), new ErrorLogger(new LoggerFactory([log]).CreateLogger<ErrorLogger>()));
 
         var error = await Assert.ThrowsAsync<Exception>(() => commands.SignUpAsync(Command("carla@acme.test")));
         Assert.Contains("Could not create the user: Carla.", error.Message);
         Assert.Contains("Error: identity did not answer", error.Message);
         Assert.Contains(log.Lines, l => l.Contains("identity did not answer"));
 
-        var (_, identity) = SignUpCommands();
-        var failingLater = new UserCommands(new HeldIdentity(identity, name => name == "AddUserToTenant" ? throw new HttpRequestException("identity did not answer") : Task.CompletedTask),
+        var failingLater = new UserCommands(new HeldIdentity(identity, name => name == "AddUserToTenant" ? throw Down : Task.CompletedTask),
             new ErrorLogger(NullLogger<ErrorLogger>.Instance));
         await Assert.ThrowsAsync<Exception>(() => failingLater.SignUpAsync(Command("carla@acme.test")));
         Assert.Null(identity.FindUserID("carla@acme.test"));
@@ -234,16 +234,5 @@ public class RuleTests
         Assert.Equal(1, saga.NextTaskIndex);
     }
 
-    private sealed class UnreachableIdentity : IIdentityUserCommands
-    {
-        private static Exception Down => new HttpRequestException("identity did not answer");
-        public Task<(bool Success, UserRecord? NewUser)> AddUser(UserRecord user) => throw Down;
-        public Task<IReadOnlyList<string>> ChangePassword(string userID, string? password) => throw Down;
-        public Task DeleteUser(string userID) => throw Down;
-        public Task<(bool Success, string Error)> AddUserRole(string userID, string roleName) => throw Down;
-        public Task<(bool Success, string Error)> AddUserToTenant(string userID, string? tenantCode) => throw Down;
-        public Task UpdateUser(UserRecord user) => throw Down;
-        public Task SetEmail(string userID, string? email) => throw Down;
-        public Task UpdateUserProfile(string userID, UserProfileUpdate update) => throw Down;
-    }
+    private static Exception Down => new HttpRequestException("identity did not answer");
 }
