@@ -26,7 +26,7 @@ using TELTATRO.UI.Core.Model;
 
 namespace Tests;
 
-/// <summary>One short test a job (J1–J14 of GAPS.md), through the components as the example joins them.</summary>
+/// <summary>One short test a job, through the components as the example joins them.</summary>
 public class JobTests : HostedTest
 {
     private IRenderedComponent<SignupComponent> RenderSignUp(bool askForName, string token = "standin:site:submit:1")
@@ -48,7 +48,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J1_SignUpCreatesTheAccountAndQueuesTheConfirmationMail()
+    public void SignUpCreatesTheAccountAndQueuesTheConfirmationMail()
     {
         var cut = RenderSignUp(askForName: true);
         FillSignUp(cut, "Carla Cruz", "carla@acme.test", "Tr0ub4dour&3xyz");
@@ -64,7 +64,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J1_SignUpWithoutTheNameFieldCreatesTheAccount()
+    public void SignUpWithoutTheNameFieldCreatesTheAccount()
     {
         var cut = RenderSignUp(askForName: false);
         FillSignUp(cut, null, "dora@acme.test", "Tr0ub4dour&3xyz");
@@ -74,7 +74,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J2_CompletedPageNamesTheAddress()
+    public void CompletedPageNamesTheAddress()
     {
         var cut = Render<SignUpCompletedComponent>(p => p.Add(c => c.Email, "carla@acme.test"));
 
@@ -82,7 +82,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J3_LoginSendsToTheSignInEndpointWithTheReturnAddress()
+    public void LoginSendsToTheSignInEndpointWithTheReturnAddress()
     {
         var navigation = Services.GetRequiredService<NavigationManager>();
         Render<LoginComponent>(p => p.Add(c => c.RedirectURL, "/profile"));
@@ -93,7 +93,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J4_ChangePasswordChangesTheSignedInUsersPassword()
+    public void ChangePasswordChangesTheSignedInUsersPassword()
     {
         var cut = Render<ChangePasswordComponent>();
         cut.Find("#ChangePasswordComponent-NewPassword").Input("Tr0ub4dour&3xyz");
@@ -107,7 +107,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J5_ProfileShowsAndSavesTheSignedInUser()
+    public void ProfileShowsAndSavesTheSignedInUser()
     {
         UserProfileModel? saved = null;
         var cut = RenderProfile(p => saved = p);
@@ -123,7 +123,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J5_SendVerificationEmailMailsTheTitleAndBodyToTheProfileAddress()
+    public void SendVerificationEmailMailsTheTitleAndBodyToTheProfileAddress()
     {
         var cut = RenderProfile(_ => { });
         cut.WaitForAssertion(() => cut.Find("button.btn-link").Click());
@@ -140,7 +140,7 @@ public class JobTests : HostedTest
             .Add(c => c.ProfileUpdated, profileUpdated));
 
     [Fact]
-    public void J6_RegisteringHandsTheRecordToTheHost()
+    public void RegisteringHandsTheRecordToTheHost()
     {
         Services.AddSingleton<IHttpContextAccessor>(new HttpContextAccessor
         {
@@ -159,7 +159,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public async Task J7_EditUserDialogSavesTheNames()
+    public async Task EditUserDialogSavesTheNames()
     {
         (DialogResult, UserRecord)? closed = null;
         var cut = Render<EditUserDialog>(p => p.Add(c => c.Closed, r => closed = r));
@@ -175,7 +175,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public async Task J8_SetPasswordDialogSetsThePassword()
+    public async Task SetPasswordDialogSetsThePassword()
     {
         (DialogResult result, UserRecord userRecord, IEnumerable<string>? errors)? closed = null;
         var bob = (await Identity.GetUserListForTenant("ACME")).Single(u => u.ID == BobID);
@@ -190,7 +190,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public async Task J9_DeleteConfirmationNamesTheUserAndReportsTheConfirmation()
+    public async Task DeleteConfirmationNamesTheUserAndReportsTheConfirmation()
     {
         var confirmed = false;
         var cut = Render<DeleteConfirmationDialog>(p => p
@@ -207,7 +207,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J10_TenantsFollowTheCatalogInIdentity()
+    public void TenantsFollowTheCatalogInIdentity()
     {
         var cut = Render<IdentityTenantList>();
         cut.Find("#new-tenant-code").Change("ACME-EU");
@@ -222,7 +222,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J11_RoleRightsShowsTheVerbsOfEachCompositeRole()
+    public void RoleRightsShowsTheVerbsOfEachCompositeRole()
     {
         var cut = Render<RoleRights>();
 
@@ -231,7 +231,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public void J12_BothRegistrationsProvideWhatTheComponentsInject()
+    public void BothRegistrationsProvideWhatTheComponentsInject()
     {
         var configured = new ServiceCollection().AddLogging();
         configured.AddSingleton(Identity).AddSingleton<TELTATRO.Identity.Client.Admin.IIdentityUserCommands>(Identity);
@@ -256,7 +256,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public async Task J13_TheRegisteredValidatorsCheckAddressesPasswordsAndCaptchas()
+    public async Task TheRegisteredValidatorsCheckAddressesPasswordsAndCaptchas()
     {
         Assert.True(Services.GetRequiredService<IEmailValidator>().IsValid("ann@acme.test").isValid);
         Assert.False(Services.GetRequiredService<ISmtpMailboxEmailValidator>().IsValid("ann@acme").isValid);
@@ -266,7 +266,7 @@ public class JobTests : HostedTest
     }
 
     [Fact]
-    public async Task J14_HelpersAHostCalls()
+    public async Task HelpersAHostCalls()
     {
         Assert.Equal(["Admin"], RoleFilter.Exclude([new IdentityRole { Name = "Admin" }, new IdentityRole { Name = "Staff" }], "staff").Select(r => r.Name));
         Assert.Equal("ACME:EU", TenantCodeRuleBuilder.BuildTenantCodeRule(new Tenant { Code = "EU" }, new Tenant { Code = "ACME" }));
