@@ -2,7 +2,7 @@ using System.Security.Claims;
 
 namespace TELTATRO.Identity.UI.BlazorComponents.Extensions
 {
-    internal static class ClaimsPrincipalExensions
+    internal static class ClaimsPrincipalExtensions
     {
 
         public static string GetUserID(this ClaimsPrincipal principal)
