@@ -80,10 +80,10 @@ public sealed class RoleRightsTable {
     allRoles        ??= [];
     contentsByRoleID ??= new Dictionary<string, IdentityRole[]>();
 
-    var (fifo, included) = RoleFilter.ForPicker(allRoles, true);
-    if (!included) return new RoleRightsTable();
+    var (compositeRoles, isCompositeOnly) = RoleFilter.ForPicker(allRoles, true);
+    if (!isCompositeOnly) return new RoleRightsTable();
 
-    var roles = fifo
+    var roles = compositeRoles
       .OrderBy(r => r.Name, StringComparer.OrdinalIgnoreCase)
       .ToArray();
 
