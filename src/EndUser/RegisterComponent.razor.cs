@@ -19,7 +19,7 @@ public class RegisterComponent : ComponentBase
 
     [Inject] public NavigationManager NavigationManager { get; set; }
     [Inject] public IHttpContextAccessor HttpContextAccessor { get; set; }
-    [Parameter] public string EventsFieldName { get; set; } = $"Event[CharityEvent]";
+    [Parameter] public string EventsFieldName { get; set; } = "Event[CharityEvent]";
     [Parameter] public IList<SelectListItem> Events { get; set; } = default!;
     [Parameter] public EventCallback<RecordSubmitEventArgs> RecordSubmitted { get; set; }
     [Parameter] public Dictionary<string, object> EventRegistrationDefaultValues { get; set; }
@@ -148,7 +148,7 @@ public class RegisterComponent : ComponentBase
             formBuilder.AddAttribute(35, "id", _editField.SimplifiedName);
             formBuilder.OpenComponent<SfDropDownList<string, SelectListItem>>(36);
             formBuilder.AddComponentParameter(37, "PopupHeight", "230px");
-            formBuilder.AddComponentParameter(38, "DataSource", (IEnumerable<SelectListItem>)Events);
+            formBuilder.AddComponentParameter(38, "DataSource", Events);
             formBuilder.AddComponentParameter(39, "PopupWidth", "");
             formBuilder.AddAttribute(40, "ChildContent", (RenderFragment)(dropDownBuilder =>
             {

@@ -555,7 +555,7 @@ public partial class SignupComponent : ComponentBase
             // it explicitly. It does not time out on its own.
             __builder2.AddComponentParameter(148, "Duration", (double)999999);
             __builder2.AddComponentParameter(149, "Content", "Sign up");
-            __builder2.AddComponentParameter(150, "IsPrimary", (bool)true);
+            __builder2.AddComponentParameter(150, "IsPrimary", true);
             // The extra attributes give the button a fixed tab stop after the password and a
             // stable "submit-button" id.
             __builder2.AddMultipleAttributes(151, SignUpButtonAttributes);

@@ -5,6 +5,9 @@ using TELTATRO.Identity.UI.BlazorComponents.Validators;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.DependencyInjection.Extensions;
 using Microsoft.Extensions.Options;
+using TELTATRO.Common.Logging;
+using TELTATRO.Messaging.Core.ServiceBus;
+using TELTATRO.Messaging.Core.Workflow;
 using TELTATRO.Identity.UI.BlazorComponents.Services;
 
 namespace TELTATRO.Identity.UI.BlazorComponents.Extensions;
@@ -57,12 +60,12 @@ public static class ServiceCollectionExtensions {
     // Resolution throws unless the container holds an IServiceBusPublisherFactory<Saga>. The
     // same holds for IIdentityUserCommands and IErrorLogger below.
     services.TryAddSingleton<IConfirmationEmailSender>(
-      provider => new DefaultConfirmationEmailSender(provider.GetRequiredService<global::TELTATRO.Messaging.Core.ServiceBus.IServiceBusPublisherFactory<global::TELTATRO.Messaging.Core.Workflow.Saga>>()));
+      provider => new DefaultConfirmationEmailSender(provider.GetRequiredService<IServiceBusPublisherFactory<Saga>>()));
 
     services.TryAddSingleton<IUserCommands>(
       provider => new UserCommands(
                     provider.GetRequiredService<IIdentityUserCommands>(),
-                    provider.GetRequiredService<global::TELTATRO.Common.Logging.IErrorLogger>()));
+                    provider.GetRequiredService<IErrorLogger>()));
 
     services.TryAddSingleton<IEmailSender, EmailSender>();
 
