@@ -156,7 +156,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.Pages
             // "Area" always leads, then one entry per role in table order, each as key(title=...).
             _visibleColumns = string.Join(';', keys
                 .Select((key, position) => $"{key}(title={titles[position]})")
-                .Prepend("Area"));
+                .Prepend(RoleRightsTable.AreaKey));
             _cellTemplates = keys.Select(key => new GridColumnTemplateSpecification(key, CellContent)).ToArray();
             _state = PageState.Ready;
         }
@@ -168,7 +168,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.Pages
         {
             var values = new Dictionary<string, object>
             {
-                ["Area"] = row["Area"]
+                [RoleRightsTable.AreaKey] = row[RoleRightsTable.AreaKey]
             };
 
             // roleNames[i] is the role the table's column i stands for; keys
