@@ -88,8 +88,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.EndUser
         {
             var authState = await AuthenticationStateProvider.GetAuthenticationStateAsync();
             var userID = authState.User.GetUserID();
-            var user = await UserQueries.GetUser(userID);
-            return user;
+            return await UserQueries.GetUser(userID);
         }
 
         /// <summary>

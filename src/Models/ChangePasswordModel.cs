@@ -38,8 +38,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.Models
         public (int,string) EvaluatePasswordStrength()
         {
             var evaluator = new PasswordStrengthEvaluator();
-            var result = evaluator.Evaluate(this.NewPassword );
-            return result;
+            return evaluator.Evaluate(this.NewPassword);
         }
 
 

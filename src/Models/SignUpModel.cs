@@ -109,8 +109,7 @@ namespace TELTATRO.Identity.UI.BlazorComponents.Models
         public (int,string) EvaluatePasswordStrength()
         {
             var evaluator = new PasswordStrengthEvaluator();
-            var result = evaluator.Evaluate(this.Password);
-            return result;
+            return evaluator.Evaluate(this.Password);
         }
 
         #endregion
