@@ -11,7 +11,7 @@ using TELTATRO.Tenancy.UI.Components;
 
 namespace Tests;
 
-/// <summary>The failure paths and states that the component jobs rest on.</summary>
+/// <summary>The failure paths and states that the components rest on.</summary>
 public class ErrorPathTests : HostedTest
 {
     private sealed class Host(string tenantCode) : HostedTest(tenantCode);
@@ -127,7 +127,7 @@ public class ErrorPathTests : HostedTest
         JSInterop.Setup<string>("runCaptcha", "submit").SetResult(captchaToken);
         var cut = Render<SignupComponent>(p => p.Add(c => c.TenantCode, "ACME").Add(c => c.AskForName, true));
 
-        JobTests.FillSignUp(cut, "Carla Cruz", email, password);
+        FeatureTests.FillSignUp(cut, "Carla Cruz", email, password);
 
         cut.WaitForAssertion(() => Assert.StartsWith(message, cut.Find(".b3-alert-area").TextContent));
         Assert.Null(Identity.FindUserID("carla@acme.test"));

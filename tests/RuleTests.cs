@@ -15,7 +15,7 @@ using TELTATRO.Messaging.Core.Workflow;
 
 namespace Tests;
 
-/// <summary>The rules that the jobs rest on.</summary>
+/// <summary>The rules that the components and services rest on.</summary>
 public class RuleTests
 {
     private static IdentityRole Role(string name, bool composite = false) => new() { ID = name, Name = name, Composite = composite };

@@ -26,8 +26,8 @@ using TELTATRO.UI.Core.Model;
 
 namespace Tests;
 
-/// <summary>One short test a job, through the components as the example joins them.</summary>
-public class JobTests : HostedTest
+/// <summary>One short test a feature, through the components and services as the example joins them.</summary>
+public class FeatureTests : HostedTest
 {
     private IRenderedComponent<SignupComponent> RenderSignUp(bool askForName, string token = "standin:site:submit:1")
     {
